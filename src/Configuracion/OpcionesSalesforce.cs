@@ -1,0 +1,9 @@
+namespace Dalrazo.Salesforce.Api.Integraciones.Configuracion;
+
+/// <summary>
+/// The event name is optional.
+/// </summary>
+public class OpcionesSalesforce
+{
+    public string? Evento { get; set; }
+}
