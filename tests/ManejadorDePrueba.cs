@@ -8,7 +8,7 @@ public class ManejadorDePrueba : HttpMessageHandler
 {
     private readonly Func<HttpRequestMessage, HttpResponseMessage> respuesta;
 
-    public List<(HttpRequestMessage Peticion, string Autorizacion, string Contenido)> Recibidas { get; } = new();
+    public List<(string Linea, string Autorizacion, string Contenido)> Recibidas { get; } = new();
 
     public ManejadorDePrueba(Func<HttpRequestMessage, HttpResponseMessage> p_respuesta)
     {
@@ -18,7 +18,7 @@ public class ManejadorDePrueba : HttpMessageHandler
     protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage p_peticion, CancellationToken p_cancellationToken)
     {
         var v_contenido = p_peticion.Content == null ? "" : await p_peticion.Content.ReadAsStringAsync(p_cancellationToken);
-        Recibidas.Add((p_peticion, p_peticion.Headers.Authorization?.ToString() ?? "", v_contenido));
+        Recibidas.Add(($"{p_peticion.Method} {p_peticion.RequestUri}", p_peticion.Headers.Authorization?.ToString() ?? "", v_contenido));
         return respuesta(p_peticion);
     }
 }

@@ -6,4 +6,6 @@ namespace Dalrazo.Salesforce.Api.Integraciones.Configuracion;
 public class OpcionesSalesforce
 {
     public string? Evento { get; set; }
+    public string? IdDeCliente { get; set; }
+    public string? SecretoDeCliente { get; set; }
 }

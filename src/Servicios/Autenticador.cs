@@ -1,12 +1,14 @@
 using System.Text.Json;
 using System.Text.Json.Serialization;
+using Dalrazo.Salesforce.Api.Integraciones.Configuracion;
 using Dalrazo.Salesforce.Api.Integraciones.Excepciones;
 
 namespace Dalrazo.Salesforce.Api.Integraciones.Servicios;
 
-public class Autenticador
+public class Autenticador : IAutenticador
 {
     private readonly HttpClient clienteHttp;
+    private readonly OpcionesSalesforce opcionesSalesforce;
 
     protected IProveedorDeEstadoDeAutenticacion ProveedorDeEstadoDeAutenticacion { get; private init; }
 
@@ -18,10 +20,32 @@ public class Autenticador
                                                           PropertyNameCaseInsensitive = true
                                                       };
 
-    public Autenticador(IProveedorDeEstadoDeAutenticacion p_proveedorDeEstadoDeAutenticacion, HttpClient p_clienteHttp)
+    public Autenticador(IProveedorDeEstadoDeAutenticacion p_proveedorDeEstadoDeAutenticacion, HttpClient p_clienteHttp, OpcionesSalesforce p_opcionesSalesforce)
     {
         ProveedorDeEstadoDeAutenticacion = p_proveedorDeEstadoDeAutenticacion;
         clienteHttp = p_clienteHttp;
+        opcionesSalesforce = p_opcionesSalesforce;
+    }
+
+    /// <summary>
+    /// OAuth 2.0 client-credentials flow against the login URL of the HttpClient; the result is
+    /// kept as the shared state, so later requests reuse it.
+    /// </summary>
+    public async Task<IAutenticador.ResultadoDeAutenticacion> Autentica()
+    {
+        var v_peticion = new HttpRequestMessage(HttpMethod.Post, "services/oauth2/token")
+                         {
+                             Content = new FormUrlEncodedContent(new Dictionary<string, string?>
+                                                                 {
+                                                                     ["grant_type"] = "client_credentials",
+                                                                     ["client_id"] = opcionesSalesforce.IdDeCliente,
+                                                                     ["client_secret"] = opcionesSalesforce.SecretoDeCliente
+                                                                 })
+                         };
+        var v_respuesta = await InvocaAsync(v_peticion);
+        var v_resultado = Deserializa<IAutenticador.ResultadoDeAutenticacion>(await v_respuesta.Content.ReadAsStringAsync())!;
+        ProveedorDeEstadoDeAutenticacion.Estado = new IProveedorDeEstadoDeAutenticacion.EstadoDeAutenticacion(v_resultado.AccessToken, v_resultado.InstanceUrl, v_resultado.Id, v_resultado.TokenType, v_resultado.Signature);
+        return v_resultado;
     }
 
     /// <summary>
