@@ -1,5 +1,5 @@
-// Stand-in for the maker's outside package Dalrazo.Inyecciones, which is not fetched here: only
-// the attribute that the library uses.
+// Stand-in for the maker's outside package Dalrazo.Inyecciones, which is not fetched here: the
+// attribute that the library uses.
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Dalrazo.Inyecciones.Atributos;
