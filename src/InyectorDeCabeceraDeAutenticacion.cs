@@ -37,6 +37,7 @@ public class InyectorDeCabeceraDeAutenticacion : DelegatingHandler
 
         if (v_respuesta.StatusCode == System.Net.HttpStatusCode.Unauthorized)
         {
+            v_respuesta.Dispose();
             (v_urlDeInstancia, v_token) = await Autentica();
             Configura(p_request, v_urlDeInstancia, v_token);
 

@@ -25,6 +25,7 @@ public class ExtensionesTests
             ["Alta"] = new DateTime(2026, 1, 2),
             ["Apodo"] = null!,
         }, v_dict);
+        Assert.Equal("30", new Persona().ToDictionary<string>()["Edad"]);
     }
 
     [Fact]

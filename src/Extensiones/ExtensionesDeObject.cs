@@ -1,4 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
+using System.Globalization;
 
 namespace Dalrazo.Salesforce.Api.Integraciones.Extensiones;
 
@@ -40,7 +41,7 @@ public static class ExtensionesDeObject
                 if (v_valor is TValor v_valorEnBruto)
                     v_dict.Add(v_propiedad.Name, v_valorEnBruto);
                 else
-                    v_dict.Add(v_propiedad.Name, (TValor)(object)ToDictionary<TValor>(v_valor, p_comparador)!);
+                    v_dict.Add(v_propiedad.Name, (TValor)Convert.ChangeType(v_valor, typeof(TValor), CultureInfo.InvariantCulture));
             }
         }
         return v_dict;

@@ -58,6 +58,7 @@ public class Autenticador : IAutenticador
         if (!v_respuesta.IsSuccessStatusCode)
         {
             var v_contenido = await v_respuesta.Content.ReadAsStringAsync();
+            v_respuesta.Dispose();
             Error[]? v_errores = Deserializa<Error[]>(v_contenido);
             throw p_peticion.RequestUri == null ?
                     new SalesforceException($"Error al invocar.", v_errores!) :
