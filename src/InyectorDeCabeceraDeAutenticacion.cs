@@ -55,17 +55,17 @@ public class InyectorDeCabeceraDeAutenticacion : DelegatingHandler
         return (v_resultado.InstanceUrl, v_resultado.AccessToken);
     }
 
-    private static void Configura(HttpRequestMessage p_request, string v_urlDeInstancia, string v_token)
+    private static void Configura(HttpRequestMessage p_request, string p_urlDeInstancia, string p_token)
     {
         // Only the path of the original URI is kept; its host is replaced by the instance URL, and
         // the query string is dropped.
-        if (!String.IsNullOrEmpty(v_urlDeInstancia))
-            p_request.RequestUri = new Uri(new Uri(v_urlDeInstancia), p_request.RequestUri!.LocalPath);
+        if (!String.IsNullOrEmpty(p_urlDeInstancia))
+            p_request.RequestUri = new Uri(new Uri(p_urlDeInstancia), p_request.RequestUri!.LocalPath);
         // Removes any previous header so a retry never carries two bearer tokens.
         if (p_request.Headers.Contains("Authorization"))
         {
             p_request.Headers.Remove("Authorization");
         }
-        p_request.Headers.Add("Authorization", "Bearer " + v_token);
+        p_request.Headers.Add("Authorization", "Bearer " + p_token);
     }
 }
