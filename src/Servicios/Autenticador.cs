@@ -1,5 +1,4 @@
 using System.Text.Json;
-using System.Text.Json.Serialization;
 using Dalrazo.Salesforce.Api.Integraciones.Configuracion;
 using Dalrazo.Salesforce.Api.Integraciones.Excepciones;
 
@@ -61,7 +60,7 @@ public class Autenticador : IAutenticador
             v_respuesta.Dispose();
             Error[]? v_errores = Deserializa<Error[]>(v_contenido);
             throw p_peticion.RequestUri == null ?
-                    new SalesforceException($"Error al invocar.", v_errores!) :
+                    new SalesforceException("Error al invocar.", v_errores!) :
                     new SalesforceException($"Error al invocar \"{p_peticion.RequestUri.AbsoluteUri}\".", v_errores!);
         }
         return v_respuesta;
