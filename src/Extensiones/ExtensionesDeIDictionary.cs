@@ -10,9 +10,7 @@ public static class ExtensionesDeIDictionary
     {
         if (p_dict2 == null) return p_dict1;
 
-        var v_dict1Only = p_dict1.Where(p => !p_dict2.ContainsKey(p.Key));
-        var v_concat = v_dict1Only.Concat(p_dict2);
-        return v_concat.ToDictionary(p => p.Key, p => p.Value);
+        return p_dict1.Where(p => !p_dict2.ContainsKey(p.Key)).Concat(p_dict2).ToDictionary(p => p.Key, p => p.Value);
     }
 
     public static bool IsEqualTo<TClave, TValor>(this IDictionary<TClave, TValor> p_dict1, IDictionary<TClave, TValor>? p_dict2)
